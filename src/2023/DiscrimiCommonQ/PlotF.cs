@@ -1,0 +1,280 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+
+
+namespace TwoStepQ2
+{
+    public partial class Plot: Form
+    {
+        private Button buttonSave;
+        private Button buttonClose;
+        private PictureBox pictureBox1;
+        private System.Windows.Forms.SaveFileDialog saveFileDialog1;
+
+        public string[]    LabelGrp;
+        public string[][]  LabelMem;
+
+        public int    ph;
+        public int    pw;
+        public int    x0;
+        public int    x1;
+        public int    y0;
+        public int    y1;
+        public int    ux;
+        public int    uy;
+
+        public double minX;
+        public double maxX;
+        public double minY;
+        public double maxY;
+        public double minX0;
+        public double maxX1;
+        public double minY0;
+        public double maxY1;
+        public int    fctrH;
+        public int    fctrV;
+        public double maxCoord;
+        public Graphics g;
+        public Pen pnBk;  
+        public double r;
+
+        private Label label1;
+        private Label label2;
+        private Button buttonDraw;
+        private TextBox textBoxH;
+        private TextBox textBoxV;
+        private Container components;
+        public Plot()
+        {
+            bool flag = false;
+            try
+            {
+                
+                InitializeComponent();
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        private void DisposeComponents()
+        {
+            Container container = this.components;
+            if (container != null)
+            {
+                container.Dispose();
+            }
+        }
+
+ 
+
+        private void InitializeComponent()
+        {
+            this.buttonSave = new System.Windows.Forms.Button();
+            this.buttonClose = new System.Windows.Forms.Button();
+            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+            this.label1 = new System.Windows.Forms.Label();
+            this.label2 = new System.Windows.Forms.Label();
+            this.buttonDraw = new System.Windows.Forms.Button();
+            this.textBoxH = new System.Windows.Forms.TextBox();
+            this.textBoxV = new System.Windows.Forms.TextBox();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            base.SuspendLayout();
+            this.buttonSave.Location = new System.Drawing.Point(-1, 183);
+            this.buttonSave.Name = "buttonSave";
+            this.buttonSave.Size = new System.Drawing.Size(75, 23);
+            this.buttonSave.TabIndex = 0;
+            this.buttonSave.Text = "Save";
+            this.buttonSave.UseVisualStyleBackColor = true;
+            this.buttonSave.Click += new System.EventHandler(buttonSave_Click);
+            this.buttonClose.Location = new System.Drawing.Point(-1, 241);
+            this.buttonClose.Name = "buttonClose";
+            this.buttonClose.Size = new System.Drawing.Size(75, 23);
+            this.buttonClose.TabIndex = 1;
+            this.buttonClose.Text = "Close";
+            this.buttonClose.UseVisualStyleBackColor = true;
+            this.buttonClose.Click += new System.EventHandler(buttonClose_Click);
+            this.pictureBox1.Location = new System.Drawing.Point(179, 133);
+            this.pictureBox1.Name = "pictureBox1";
+            this.pictureBox1.Size = new System.Drawing.Size(100, 50);
+            this.pictureBox1.TabIndex = 2;
+            this.pictureBox1.TabStop = false;
+            this.label1.AutoSize = true;
+            this.label1.Location = new System.Drawing.Point(6, 9);
+            this.label1.Name = "label1";
+            this.label1.Size = new System.Drawing.Size(42, 12);
+            this.label1.TabIndex = 3;
+            this.label1.Text = "H-Axis";
+            this.label2.AutoSize = true;
+            this.label2.Location = new System.Drawing.Point(6, 68);
+            this.label2.Name = "label2";
+            this.label2.Size = new System.Drawing.Size(42, 12);
+            this.label2.TabIndex = 4;
+            this.label2.Text = "V-Axis";
+            this.buttonDraw.Location = new System.Drawing.Point(-1, 131);
+            this.buttonDraw.Name = "buttonDraw";
+            this.buttonDraw.Size = new System.Drawing.Size(75, 23);
+            this.buttonDraw.TabIndex = 5;
+            this.buttonDraw.Text = "Re-Draw";
+            this.buttonDraw.UseVisualStyleBackColor = true;
+            this.buttonDraw.Click += new System.EventHandler(buttonDraw_Click);
+            this.textBoxH.Font = new System.Drawing.Font("MS UI Gothic", 11.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
+            this.textBoxH.Location = new System.Drawing.Point(8, 24);
+            this.textBoxH.Name = "textBoxH";
+            this.textBoxH.Size = new System.Drawing.Size(54, 22);
+            this.textBoxH.TabIndex = 6;
+            this.textBoxH.Text = "1";
+            this.textBoxV.Font = new System.Drawing.Font("MS UI Gothic", 11.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
+            this.textBoxV.Location = new System.Drawing.Point(8, 83);
+            this.textBoxV.Name = "textBoxV";
+            this.textBoxV.Size = new System.Drawing.Size(54, 22);
+            this.textBoxV.TabIndex = 7;
+            this.textBoxV.Text = "2";
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 12f);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            base.ClientSize = new System.Drawing.Size(329, 345);
+            base.Controls.Add(this.textBoxV);
+            base.Controls.Add(this.textBoxH);
+            base.Controls.Add(this.buttonDraw);
+            base.Controls.Add(this.label2);
+            base.Controls.Add(this.label1);
+            base.Controls.Add(this.pictureBox1);
+            base.Controls.Add(this.buttonClose);
+            base.Controls.Add(this.buttonSave);
+            base.Name = "Plot";
+            this.Text = "Plot";
+            base.Load += new System.EventHandler(Plot_Load);
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            base.ResumeLayout(false);
+            base.PerformLayout();
+        }
+
+
+        public int xpos(double x)
+        {
+            return (int)((double)this.ux * x + (double)this.x0);
+        }
+
+        public int ypos(double y)
+        {
+            return (int)((double)this.y0 - (double)this.uy * y);
+        }
+
+        public void DrawCircle(double x, double y)
+        {
+            int num = (int)(r * 2.0);
+            g.DrawEllipse(pnBk, (int)((double)xpos(x) - r), (int)((double)ypos(y) - r), num, num);
+        }
+
+        public unsafe void PlotCircle(string s, double xp, double yp)
+        {
+            var num = (int)((Module1.wy(Module1.ju) - 0.5) * (r * 0.6 * 2.0));
+            double num2 = r;
+
+            var num3 = (int)((Module1.wy(Module1.ju) - 0.5) * (num2 * 0.6 * 2.0));
+            double num4 = num2 * 1.35;
+
+            var num5 = (int)(num4 * 2.0);
+            g.DrawEllipse(pnBk, (int)((double)this.xpos(xp) - num4) + num, (int)((double)this.ypos(yp) - num4) + num3, num5, num5);
+            var font = new Font("Times New Roman", (float)(int)(r * 1.6), GraphicsUnit.Pixel);
+            var brush = new SolidBrush(Color.Black);
+            var sizeF = this.g.MeasureString(s, font);
+            var num6 = (float)this.ypos(yp);
+            var num7 = (float)this.xpos(xp);
+            this.g.DrawString(s, font, brush, (float)((int)((double)num7 - (double)sizeF.Width * 0.5 + num4 * 0.02) + num), (float)((int)((double)num6 - (double)sizeF.Height * 0.5 + num4 * 0.1) + num3));
+        }
+
+
+        public void PlotSquare(string s, double xp, double yp)
+        {
+            double num = r * 1.35;
+
+            var num2 = (int)(num * 2.0);
+
+            this.g.DrawRectangle(this.pnBk, (int)((double)this.xpos(xp) - num), 
+               (int)((double)this.ypos(yp) - num), num2, num2);
+
+            Font font = new Font("Times New Roman", (float)(int)(r * 1.6), GraphicsUnit.Pixel);
+
+            SolidBrush brush = new SolidBrush(Color.Black);
+
+            var sizeF = g.MeasureString(s, font);
+
+            var num3 = (float)this.ypos(yp);
+            var num4 = (float)this.xpos(xp);
+
+            g.DrawString(s, font, brush, (float)(int)((double)num4 - (double)sizeF.Width * 0.5 + num * 0.02), 
+               (float)(int)((double)num3 - (double)sizeF.Height * 0.5 + num * 0.1));
+        }
+
+        private void buttonClose_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+
+        private void Plot_Load(object sender, EventArgs e)
+        {
+            WindowState = FormWindowState.Maximized;
+            Update();
+
+            pictureBox1.Top     = 0;
+            pictureBox1.Left    = buttonSave.Width + buttonSave.Left + 1;
+            pictureBox1.Height  = this.ClientSize.Height;
+            ph                  = pictureBox1.Height;
+            pictureBox1.Width   = this.ClientSize.Width - pictureBox1.Left;
+
+            var num              = pictureBox1.Width;
+            pw                  = num;
+
+            pictureBox1.Image   = new Bitmap(num, ph);
+           
+            g                    = Graphics.FromImage(pictureBox1.Image);
+
+            PlotData();
+        }
+
+
+        private void buttonSave_Click(object sender, EventArgs e)
+        {
+            saveFileDialog1.FileName = "*.bmp";
+            saveFileDialog1.Filter = "Bitmap File (*.bmp)|*.bmp";
+            bool flag = saveFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.Cancel;
+            if (flag)
+            {
+                this.pictureBox1.Image.Save(this.saveFileDialog1.FileName);
+                System.Windows.Forms.MessageBox.Show(this.saveFileDialog1.FileName + " was saved.");
+            }
+        }
+
+
+
+        private void buttonDraw_Click(object sender, EventArgs e)
+        {
+            PlotData();
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        {
+            if (A_0)
+            {
+                try { DisposeComponents(); }
+                finally { base.Dispose(true); }
+                return;
+            }
+            base.Dispose(false);
+        }
+    }
+}
