@@ -18,6 +18,8 @@ namespace TwoStepQ2
 
         public string[]    LabelGrp;
         public string[][]  LabelMem;
+        public double[][]  ScoreGrp;
+        public double[][][] ScoreMem;
 
         public int    ph;
         public int    pw;
@@ -218,6 +220,79 @@ namespace TwoStepQ2
                (float)(int)((double)num3 - (double)sizeF.Height * 0.5 + num * 0.1));
         }
 
+        private double ScoreV(double[] s)
+        {
+            return this.fctrV > 0 ? s[this.fctrV - 1] : 0.0;
+        }
+
+        public void PlotData()
+        {
+            int nDim = this.ScoreGrp[0].Length;
+            int h;
+            int v = 0;
+            if (!int.TryParse(this.textBoxH.Text, out h) || h < 1 || h > nDim
+                || (nDim > 1 && (!int.TryParse(this.textBoxV.Text, out v) || v < 1 || v > nDim)))
+            {
+                MessageBox.Show("H-Axis and V-Axis take a dimension from 1 to " + nDim + ".");
+                return;
+            }
+            this.fctrH = h;
+            this.fctrV = v;
+
+            this.g.Clear(Color.White);
+            this.minX = this.maxX = this.minY = this.maxY = 0.0;
+            for (int k = 0; k < this.ScoreGrp.Length; k++)
+            {
+                for (int i = -1; i < this.ScoreMem[k].Length; i++)
+                {
+                    double[] s = i < 0 ? this.ScoreGrp[k] : this.ScoreMem[k][i];
+                    this.minX = Math.Min(this.minX, s[h - 1]);
+                    this.maxX = Math.Max(this.maxX, s[h - 1]);
+                    this.minY = Math.Min(this.minY, this.ScoreV(s));
+                    this.maxY = Math.Max(this.maxY, this.ScoreV(s));
+                }
+            }
+            this.maxCoord = Math.Max(Math.Max(-this.minX, this.maxX), Math.Max(-this.minY, this.maxY));
+            this.minX0 = this.minX - this.maxCoord * 0.1;
+            this.maxX1 = this.maxX + this.maxCoord * 0.1;
+            this.minY0 = this.minY - this.maxCoord * 0.1;
+            this.maxY1 = this.maxY + this.maxCoord * 0.1;
+
+            this.r = Math.Min(this.pw, this.ph) / 40.0;
+            this.pnBk = new Pen(Color.Black);
+            Font font = new Font("Times New Roman", (float)(int)(this.r * 1.6), GraphicsUnit.Pixel);
+            double pad = this.r * 2.5;
+            for (int k = 0; k < this.LabelGrp.Length; k++)
+            {
+                pad = Math.Max(pad, this.g.MeasureString(this.LabelGrp[k], font).Width * 0.5 + this.r);
+                for (int i = 0; i < this.LabelMem[k].Length; i++)
+                {
+                    pad = Math.Max(pad, this.g.MeasureString(this.LabelMem[k][i], font).Width * 0.5 + this.r);
+                }
+            }
+            this.ux = (int)Math.Min((this.pw - 2.0 * pad) / (this.maxX1 - this.minX0), (this.ph - 2.0 * pad) / (this.maxY1 - this.minY0));
+            this.uy = this.ux;
+            this.x0 = (int)(this.pw * 0.5 - this.ux * (this.minX0 + this.maxX1) * 0.5);
+            this.y0 = (int)(this.ph * 0.5 + this.uy * (this.minY0 + this.maxY1) * 0.5);
+            this.x1 = this.xpos(this.maxX1);
+            this.y1 = this.ypos(this.maxY1);
+
+            this.g.DrawLine(this.pnBk, this.xpos(this.minX0), this.y0, this.x1, this.y0);
+            this.g.DrawLine(this.pnBk, this.x0, this.ypos(this.minY0), this.x0, this.y1);
+            for (int k = 0; k < this.LabelGrp.Length; k++)
+            {
+                for (int i = 0; i < this.LabelMem[k].Length; i++)
+                {
+                    this.PlotCircle(this.LabelMem[k][i], this.ScoreMem[k][i][h - 1], this.ScoreV(this.ScoreMem[k][i]));
+                }
+            }
+            for (int k = 0; k < this.LabelGrp.Length; k++)
+            {
+                this.PlotSquare(this.LabelGrp[k], this.ScoreGrp[k][h - 1], this.ScoreV(this.ScoreGrp[k]));
+            }
+            this.pictureBox1.Refresh();
+        }
+
         private void buttonClose_Click(object sender, EventArgs e)
         {
             Close();
@@ -253,7 +328,7 @@ namespace TwoStepQ2
             bool flag = saveFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.Cancel;
             if (flag)
             {
-                this.pictureBox1.Image.Save(this.saveFileDialog1.FileName);
+                this.pictureBox1.Image.Save(this.saveFileDialog1.FileName, System.Drawing.Imaging.ImageFormat.Bmp);
                 System.Windows.Forms.MessageBox.Show(this.saveFileDialog1.FileName + " was saved.");
             }
         }
