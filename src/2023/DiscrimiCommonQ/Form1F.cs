@@ -214,7 +214,6 @@ namespace TwoStepQ2
             fin.Close();
 
             double[][] value = new double[nVar][];
-            double[][][] z = new double[nGrp][][];
             for (int j = 0; j < nVar; j++)
             {
                 double[] p = new double[nCat[j]];
@@ -229,6 +228,7 @@ namespace TwoStepQ2
             }
             double[] m = new double[nVar];
             double[][] mg = new double[nGrp][];
+            double[][][] z = new double[nGrp][][];
             for (int g = 0; g < nGrp; g++)
             {
                 z[g] = new double[cat[g].Length][];
