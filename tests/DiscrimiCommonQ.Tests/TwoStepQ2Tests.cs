@@ -100,11 +100,11 @@ public class TwoStepQ2Tests
     }
 
     [Fact]
-    public void SeekStrSplitsOnSpacesTabsAndCommas()
+    public void SeekStrSplitsOnSpacesTabsCommasAndFullWidthSpaces()
     {
         MethodInfo seekStr = typeof(Form1).GetMethod("SeekStr", BindingFlags.NonPublic | BindingFlags.Instance);
         Form1 form = new Form1();
-        string line = "  A,\t3 ,, x\t\ty";
+        string line = "  A,\t3 ,, x\t\u3000y";
         Assert.Equal("A", seekStr.Invoke(form, new object[] { line, 0 }));
         Assert.Equal("3", seekStr.Invoke(form, new object[] { line, 1 }));
         Assert.Equal("y", seekStr.Invoke(form, new object[] { line, 3 }));
