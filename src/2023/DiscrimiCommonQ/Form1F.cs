@@ -46,10 +46,9 @@ namespace TwoStepQ2
 
         private void DisposeComponents()
         {
-            Container container = this.components;
-            if (container != null)
+            if (this.components != null)
             {
-                container.Dispose();
+                this.components.Dispose();
             }
         }
 
@@ -100,27 +99,27 @@ namespace TwoStepQ2
           '/'
             };
 
-            string[] array = str.Split(separator);
-            int num = array.Length;
-            int num2 = -1;
+            string[] items = str.Split(separator);
+            int nItems = items.Length;
+            int field = -1;
             int i = 0;
             string result = "";
             while (true)
             {
-                if (array[i].Length > 0)
+                if (items[i].Length > 0)
                 {
-                    num2++;
+                    field++;
                 }
                 i++;
-                if (num2 != pos)
+                if (field != pos)
                 {
-                    if (i < num)
+                    if (i < nItems)
                     {
                         continue;
                     }
                     break;
                 }
-                result = array[i - 1];
+                result = items[i - 1];
                 break;
             }
         
@@ -391,22 +390,21 @@ namespace TwoStepQ2
 
         private unsafe void Form1_FormClosing(object sender, FormClosingEventArgs e)
         {
-            StreamWriter streamWriter = fout;
-            if (streamWriter != null)
+            if (fout != null)
             {
-                streamWriter.Close();
+                fout.Close();
                 MessageBox.Show(saveFileDialog1.FileName + " was saved.");
             }
             if (Module1.ju != null)
             {
-                Module1.delete((void*)Module1.ju);
+                Module1.delete(Module1.ju);
             }
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
