@@ -71,10 +71,9 @@ namespace TwoStepQ2
 
         private void DisposeComponents()
         {
-            Container container = this.components;
-            if (container != null)
+            if (this.components != null)
             {
-                container.Dispose();
+                this.components.Dispose();
             }
         }
 
@@ -165,59 +164,52 @@ namespace TwoStepQ2
 
         public int xpos(double x)
         {
-            return (int)((double)this.ux * x + (double)this.x0);
+            return (int)(this.ux * x + this.x0);
         }
 
         public int ypos(double y)
         {
-            return (int)((double)this.y0 - (double)this.uy * y);
+            return (int)(this.y0 - this.uy * y);
         }
 
         public void DrawCircle(double x, double y)
         {
-            int num = (int)(r * 2.0);
-            g.DrawEllipse(pnBk, (int)((double)xpos(x) - r), (int)((double)ypos(y) - r), num, num);
+            int size = (int)(r * 2.0);
+            g.DrawEllipse(pnBk, (int)(xpos(x) - r), (int)(ypos(y) - r), size, size);
         }
 
         public unsafe void PlotCircle(string s, double xp, double yp)
         {
-            var num = (int)((Module1.wy(Module1.ju) - 0.5) * (r * 0.6 * 2.0));
-            double num2 = r;
+            var dx = (int)((Module1.wy(Module1.ju) - 0.5) * (r * 0.6 * 2.0));
+            var dy = (int)((Module1.wy(Module1.ju) - 0.5) * (r * 0.6 * 2.0));
+            double half = r * 1.35;
 
-            var num3 = (int)((Module1.wy(Module1.ju) - 0.5) * (num2 * 0.6 * 2.0));
-            double num4 = num2 * 1.35;
-
-            var num5 = (int)(num4 * 2.0);
-            g.DrawEllipse(pnBk, (int)((double)this.xpos(xp) - num4) + num, (int)((double)this.ypos(yp) - num4) + num3, num5, num5);
-            var font = new Font("Times New Roman", (float)(int)(r * 1.6), GraphicsUnit.Pixel);
+            var size = (int)(half * 2.0);
+            g.DrawEllipse(pnBk, (int)(this.xpos(xp) - half) + dx, (int)(this.ypos(yp) - half) + dy, size, size);
+            var font = new Font("Times New Roman", (int)(r * 1.6), GraphicsUnit.Pixel);
             var brush = new SolidBrush(Color.Black);
             var sizeF = this.g.MeasureString(s, font);
-            var num6 = (float)this.ypos(yp);
-            var num7 = (float)this.xpos(xp);
-            this.g.DrawString(s, font, brush, (float)((int)((double)num7 - (double)sizeF.Width * 0.5 + num4 * 0.02) + num), (float)((int)((double)num6 - (double)sizeF.Height * 0.5 + num4 * 0.1) + num3));
+            this.g.DrawString(s, font, brush, (int)(this.xpos(xp) - sizeF.Width * 0.5 + half * 0.02) + dx, (int)(this.ypos(yp) - sizeF.Height * 0.5 + half * 0.1) + dy);
         }
 
 
         public void PlotSquare(string s, double xp, double yp)
         {
-            double num = r * 1.35;
+            double half = r * 1.35;
 
-            var num2 = (int)(num * 2.0);
+            var size = (int)(half * 2.0);
 
-            this.g.DrawRectangle(this.pnBk, (int)((double)this.xpos(xp) - num), 
-               (int)((double)this.ypos(yp) - num), num2, num2);
+            this.g.DrawRectangle(this.pnBk, (int)(this.xpos(xp) - half), 
+               (int)(this.ypos(yp) - half), size, size);
 
-            Font font = new Font("Times New Roman", (float)(int)(r * 1.6), GraphicsUnit.Pixel);
+            Font font = new Font("Times New Roman", (int)(r * 1.6), GraphicsUnit.Pixel);
 
             SolidBrush brush = new SolidBrush(Color.Black);
 
             var sizeF = g.MeasureString(s, font);
 
-            var num3 = (float)this.ypos(yp);
-            var num4 = (float)this.xpos(xp);
-
-            g.DrawString(s, font, brush, (float)(int)((double)num4 - (double)sizeF.Width * 0.5 + num * 0.02), 
-               (float)(int)((double)num3 - (double)sizeF.Height * 0.5 + num * 0.1));
+            g.DrawString(s, font, brush, (int)(this.xpos(xp) - sizeF.Width * 0.5 + half * 0.02), 
+               (int)(this.ypos(yp) - sizeF.Height * 0.5 + half * 0.1));
         }
 
         private double ScoreV(double[] s)
@@ -260,7 +252,7 @@ namespace TwoStepQ2
 
             this.r = Math.Min(this.pw, this.ph) / 40.0;
             this.pnBk = new Pen(Color.Black);
-            Font font = new Font("Times New Roman", (float)(int)(this.r * 1.6), GraphicsUnit.Pixel);
+            Font font = new Font("Times New Roman", (int)(this.r * 1.6), GraphicsUnit.Pixel);
             double pad = this.r * 2.5;
             for (int k = 0; k < this.LabelGrp.Length; k++)
             {
@@ -310,10 +302,9 @@ namespace TwoStepQ2
             ph                  = pictureBox1.Height;
             pictureBox1.Width   = this.ClientSize.Width - pictureBox1.Left;
 
-            var num              = pictureBox1.Width;
-            pw                  = num;
+            pw                  = pictureBox1.Width;
 
-            pictureBox1.Image   = new Bitmap(num, ph);
+            pictureBox1.Image   = new Bitmap(pw, ph);
            
             g                    = Graphics.FromImage(pictureBox1.Image);
 
@@ -325,8 +316,7 @@ namespace TwoStepQ2
         {
             saveFileDialog1.FileName = "*.bmp";
             saveFileDialog1.Filter = "Bitmap File (*.bmp)|*.bmp";
-            bool flag = saveFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.Cancel;
-            if (flag)
+            if (saveFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.Cancel)
             {
                 this.pictureBox1.Image.Save(this.saveFileDialog1.FileName, System.Drawing.Imaging.ImageFormat.Bmp);
                 System.Windows.Forms.MessageBox.Show(this.saveFileDialog1.FileName + " was saved.");
@@ -341,9 +331,9 @@ namespace TwoStepQ2
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try { DisposeComponents(); }
                 finally { base.Dispose(true); }
