@@ -369,9 +369,9 @@ namespace TwoStepQ2
             }
             fout.Flush();
 
-            if (Module1.ju == null)
+            if (Module1.randState == null)
             {
-                Module1.ju = Module1.create();
+                Module1.randState = Module1.create();
             }
             Plot plot = new Plot();
             plot.LabelGrp = LabelGrp;
@@ -395,9 +395,9 @@ namespace TwoStepQ2
                 fout.Close();
                 MessageBox.Show(saveFileDialog1.FileName + " was saved.");
             }
-            if (Module1.ju != null)
+            if (Module1.randState != null)
             {
-                Module1.delete(Module1.ju);
+                Module1.delete(Module1.randState);
             }
         }
 

@@ -5,7 +5,7 @@ namespace TwoStepQ2
 {
     public static unsafe class Module1
     {
-        public static uint* ju;
+        public static uint* randState;
 
         public static uint* create()
         {
@@ -14,7 +14,7 @@ namespace TwoStepQ2
             return p;
         }
 
-        public static double wy(uint* p)
+        public static double uniform(uint* p)
         {
             uint x = *p;
             x ^= x << 13;

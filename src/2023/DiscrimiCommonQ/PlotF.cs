@@ -180,8 +180,8 @@ namespace TwoStepQ2
 
         public unsafe void PlotCircle(string s, double xp, double yp)
         {
-            var dx = (int)((Module1.wy(Module1.ju) - 0.5) * (r * 0.6 * 2.0));
-            var dy = (int)((Module1.wy(Module1.ju) - 0.5) * (r * 0.6 * 2.0));
+            var dx = (int)((Module1.uniform(Module1.randState) - 0.5) * (r * 0.6 * 2.0));
+            var dy = (int)((Module1.uniform(Module1.randState) - 0.5) * (r * 0.6 * 2.0));
             double half = r * 1.35;
 
             var size = (int)(half * 2.0);
