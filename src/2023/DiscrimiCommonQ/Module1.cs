@@ -21,7 +21,7 @@ namespace TwoStepQ2
             x ^= x >> 17;
             x ^= x << 5;
             *p = x;
-            return (double)x / 4294967296.0;
+            return x / 4294967296.0;
         }
 
         public static void delete(void* p)
